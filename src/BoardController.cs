@@ -179,12 +179,12 @@ public class BoardController : MonoBehaviour
     private float ListAverage(List<int> data)
     {
         //sum all entries in data then divide by data.Count
-        float avg = 0;
+        float sum = 0;
         foreach (int entry in data)
         {
-            avg += entry;
+            sum += entry;
         }
-        return avg / data.Count;
+        return sum / data.Count;
     }
 
     private void FlipPause()

@@ -229,21 +229,21 @@ public class PlayerMethods : MonoBehaviour
 
     private Transform FindClosestObjectWithTag(string tagname)
     {
-        GameObject[] trackers = GameObject.FindGameObjectsWithTag(tagname);
-        if (trackers.Length > 0)
+        GameObject[] objects = GameObject.FindGameObjectsWithTag(tagname);
+        if (objects.Length > 0)
         {
-            GameObject nearestTracker = trackers[0];
-            float minDist = (trackers[0].transform.position - transform.position).sqrMagnitude;
-            for (int i = 1; i < trackers.Length; i++)
+            GameObject nearestObject = objects[0];
+            float minDist = (objects[0].transform.position - transform.position).sqrMagnitude;
+            for (int i = 1; i < objects.Length; i++)
             {
-                float dist = (trackers[i].transform.position - transform.position).sqrMagnitude;
+                float dist = (objects[i].transform.position - transform.position).sqrMagnitude;
                 if (dist < minDist)
                 {
                     minDist = dist;
-                    nearestTracker = trackers[i];
+                    nearestObject = objects[i];
                 }
             }
-            return nearestTracker.transform;
+            return nearestObject.transform;
         }
         return null;
     }
