@@ -234,7 +234,7 @@ public class BoardController : MonoBehaviour
             for (int y = 0; y < boardSize; y++)
             {
                 Vector3 spawnPosition = new Vector3(x, y, 0);
-                GameObject newTracker = Instantiate(tracker, spawnPosition, Quaternion.identity) as GameObject;
+                GameObject newTracker = Instantiate(tracker, spawnPosition, Quaternion.identity);
                 newTracker.name = "_Tracker " + new Vector2(spawnPosition.x, spawnPosition.y).ToString();
             }
         }
@@ -243,7 +243,7 @@ public class BoardController : MonoBehaviour
     public void InstantiatePlayer(Color newColor)
     {
         Vector3 spawnPosition = new Vector3(UnityEngine.Random.Range(0.5f, boardSize - 0.5f), UnityEngine.Random.Range(.5f, boardSize - .5f), 0);
-        GameObject newPlayer = Instantiate(Player, spawnPosition, Quaternion.identity) as GameObject;
+        GameObject newPlayer = Instantiate(Player, spawnPosition, Quaternion.identity);
         newPlayer.name = "Player " + newColor.ToString();
         newPlayer.GetComponent<PlayerMethods>().playerColor = newColor;
         newPlayer.GetComponent<PlayerMethods>().id = assignID;
@@ -254,7 +254,7 @@ public class BoardController : MonoBehaviour
     public void InstantiateRune()
     {
         Vector3 spawnPosition = new Vector3(Mathf.Floor(UnityEngine.Random.Range(0, boardSize)), Mathf.Floor(UnityEngine.Random.Range(0, boardSize)), 0);
-        GameObject newRune = Instantiate(Rune, spawnPosition, Quaternion.identity) as GameObject;
+        GameObject newRune = Instantiate(Rune, spawnPosition, Quaternion.identity);
         Renderer[] renderers = newRune.GetComponentsInChildren<Renderer>();
         foreach(Renderer rend in renderers)
         {
@@ -291,7 +291,6 @@ public class BoardController : MonoBehaviour
 
     public Transform Tracker(int x, int y)
     {
-        Vector2 vec = new Vector2(x, y);
-        return GameObject.Find("_Tracker " + new Vector2(vec.x, vec.y)).transform;
+        return GameObject.Find("_Tracker " + new Vector2(x, y)).transform;
     }
 }

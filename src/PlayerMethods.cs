@@ -156,7 +156,7 @@ public class PlayerMethods : MonoBehaviour
                 goodTrackers.Add(tracker.transform);
             }
         }
-        float trackerDensity = (float)goodTrackers.Count/(float)allTrackers.Length;
+        float trackerDensity = (float)goodTrackers.Count/allTrackers.Length;
         float chance = baseGrowthChance.value * (1-(diminishingReturns.value * trackerDensity));
         foreach(Transform tracker in goodTrackers)
         {
