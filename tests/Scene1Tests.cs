@@ -7,7 +7,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The jobs, each through Scene1 as the example builds it and plays it.
+// Each test plays Scene1 as the example builds it.
 public class Scene1Tests
 {
     private readonly BoardController board;
